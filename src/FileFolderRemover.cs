@@ -672,21 +672,20 @@ namespace Velbevan.Utilities.ManualRemover
 
             try
             {
-                // Recursive delete also removes anything the steps above left behind. Success is
-                // only logged and never added to the deleted-folder lists, so RemovedItemsCount
-                // counts files alone.
+                // Recursive delete also removes anything the steps above left behind.
                 Directory.Delete(FolderName, true);
                 if (_logLevel >= (Int32)LogLevels.Informational)
                 {
                     log("\t\tFolder " + FolderName + " deleted");
                 }
+                _currentFoldersDeleted.Add(FolderName);
+                _totalFoldersDeleted.Add(FolderName);
             }
             catch (Exception e)
             {
-                // Here an IOException, such as a folder still in use or not empty, is counted as
-                // invalid rather than failed. For files, the same exception counts as failed.
-                if (e is IOException ||
-                    e is ArgumentException ||
+                // A bad or missing path counts as invalid. Any other IOException, such as a folder
+                // still in use or not empty, counts as failed, as it does for files.
+                if (e is ArgumentException ||
                     e is ArgumentNullException ||
                     e is PathTooLongException ||
                     e is DirectoryNotFoundException)
@@ -700,7 +699,8 @@ namespace Velbevan.Utilities.ManualRemover
                     _currentInvalidFolders.Add(FolderName);
                     _totalInvalidFolders.Add(FolderName);
                 }
-                else if (e is UnauthorizedAccessException)
+                else if (e is IOException ||
+                         e is UnauthorizedAccessException)
                 {
                     if (_logLevel >= (Int32)LogLevels.ErrorOnly)
                     {

@@ -321,8 +321,9 @@ namespace Velbevan.Utilities.ManualRemover
             #region methods
             /// <summary>
             /// Merges into an existing entry with the same name, ignoring case. The incoming VIDs,
-            /// product codes, installer codes and services are added without duplicates. With no
-            /// match, the item object itself is appended. A null item is ignored.
+            /// product codes, installer codes, files, folders and services are added without
+            /// duplicates. With no match, the item object itself is appended. A null item is
+            /// ignored.
             /// </summary>
             internal void UpdateOrAddItem(InstalledItem Item)
             {
@@ -338,6 +339,8 @@ namespace Velbevan.Utilities.ManualRemover
                         _itemList[Index].AddProductCode(Item.ProductCode);
                         _itemList[Index].AddInstallerCode(Item.InstallerCode);
                         _itemList[Index].AddService(Item.Services);
+                        _itemList[Index].AddFiles(Item.Files);
+                        _itemList[Index].AddFolders(Item.Folders);
                         return;
                     }
                     Index++;
@@ -1075,8 +1078,7 @@ namespace Velbevan.Utilities.ManualRemover
         #region Item
 
         /// <summary>
-        /// Merges into an existing entry of the same name. Files and folders from the incoming item
-        /// are not part of the merge.
+        /// Merges into an existing entry of the same name, files and folders included.
         /// </summary>
         public static void UpdateOrAddItem(InstalledItem Item)
         {

@@ -136,10 +136,7 @@ namespace Velbevan.Utilities.ManualRemover
                             log("\t\t" + Match);
                         }
                         log("\tIn value matching:");
-                        foreach (string Match in SearchParamaters.DataValueMatchText)
-                        {
-                            log("\t\t" + Match);
-                        }
+                        log("\t\t" + SearchParamaters.DataMatchValueName);
                         break;
                 }
             }
@@ -169,6 +166,9 @@ namespace Velbevan.Utilities.ManualRemover
                 }
                 return ;
             }
+
+            // Every key searched counts as scanned, whatever the match mode finds in it.
+            _scanned += KeysToSearch.Length;
 
             if (this.loglevel >= (int)LogLevels.Informational && SearchParamaters.MatchMode != RegistrySearchParamaters.MatchModeOptions.ListOnly)
             {
@@ -342,14 +342,6 @@ namespace Velbevan.Utilities.ManualRemover
                     break;
             }
 
-            // The scanned count is the length of the final result list: matches after matching, or
-            // every listed key in ListOnly mode. In MatchValue mode it is the number of candidate
-            // keys, because Values is kept in a separate variable.
-            if (KeysToSearch != null)
-            {
-                _scanned += KeysToSearch.Length;
-            }
-
             // The results are the matched keys before any truncation done for deletion.
             // TruncateKeyPath changes its array in place, though, so after a key deletion these
             // entries hold the truncated paths.
@@ -480,12 +472,6 @@ namespace Velbevan.Utilities.ManualRemover
                 return 1;
             }
      
-
-            if (this.loglevel >= (int)LogLevels.Verbose)
-            {
-                log("\tOpen successful");
-            }
-
             // A missing subkey is not an exception. OpenSubKey returns null, and that is reported
             // as failure code 1.
             if (RegKey == null)

@@ -174,6 +174,7 @@ namespace Velbevan.Utilities.ManualRemover
         public void RunRemovalAsync(RemovalSettings Settings)
         {
             _settings = Settings;
+            _status = RemovalStatus.Running;
             progressThread = new Thread(RunRemoval);
             progressThread.Start();
         }
@@ -185,6 +186,7 @@ namespace Velbevan.Utilities.ManualRemover
         public void RunRemoval(RemovalSettings Settings)
         {
             _settings = Settings;
+            _status = RemovalStatus.Running;
             RunRemoval();
         }
 
@@ -327,6 +329,13 @@ namespace Velbevan.Utilities.ManualRemover
         private void UpdateStats()
         {
             RaiseEventUpdateStatusText("Updating statistics");
+
+            //A removal canceled before it started has nothing to report
+            if (_regSearch == null || _ffr == null)
+            {
+                _regSearch = new RegistrySearch();
+                _ffr = new FileFolderRemover();
+            }
 
             //Get the updated stats
             string[] regItemsRemoved = _regSearch.RemovedItems;
@@ -1268,7 +1277,7 @@ namespace Velbevan.Utilities.ManualRemover
                 rsp = new RegistrySearchParamaters();
 
                 rsp.KeyRoot = RegistrySearchParamaters.RegistryKeyRoot.HKEY_LOCAL_MACHINE;
-                rsp.RegistryKey = @"Microsoft\Windows\CurrentVersion\DIFx\DriverStore\|";
+                rsp.RegistryKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\DIFx\DriverStore\|";
 
                 rsp.MatchMode = RegistrySearchParamaters.MatchModeOptions.MatchData;
                 rsp.DataMatchValueName = "ManufacturerName";
@@ -1809,7 +1818,8 @@ namespace Velbevan.Utilities.ManualRemover
         /// <returns>Number of elements found in the string</returns>
         private int SplitINIEntry(string Entry, out string Key, out string[] Values)
         {
-            const char delimiter = '='; //delimiter
+            const char delimiter = '='; //delimiter between the key and the values
+            const char valueDelimiter = ','; //delimiter between the values
 
             List<string> result = new List<string>();
             string key = string.Empty;
@@ -1825,13 +1835,13 @@ namespace Velbevan.Utilities.ManualRemover
                 {
                     matchingQuote = !matchingQuote;
                 }
-                else if (c == delimiter && !matchingQuote)
+                else if (c == (valueOnRight ? valueDelimiter : delimiter) && !matchingQuote)
                 {
                     if (valueOnRight)
                     {
-                        if (!string.IsNullOrEmpty(temp))
+                        if (!string.IsNullOrEmpty(temp.Trim()))
                         {
-                            result.Add(temp);
+                            result.Add(temp.Trim());
                         }
                         temp = string.Empty;
                     }
@@ -1841,7 +1851,7 @@ namespace Velbevan.Utilities.ManualRemover
                         if (string.IsNullOrEmpty(temp)) { break; }
 
                         //First delimitor, get the key
-                        key = temp;
+                        key = temp.Trim();
                         valueOnRight = true;
                         temp = string.Empty;
                     }
@@ -1852,9 +1862,9 @@ namespace Velbevan.Utilities.ManualRemover
                 }
             }
 
-            if (valueOnRight && !string.IsNullOrEmpty(temp))
+            if (valueOnRight && !string.IsNullOrEmpty(temp.Trim()))
             {
-                result.Add(temp);
+                result.Add(temp.Trim());
             }
 
             //Set the key to the output value
