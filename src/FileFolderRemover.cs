@@ -578,7 +578,12 @@ namespace Velbevan.Utilities.ManualRemover
                         {
                             // Children are handled before this folder's own files and before
                             // Directory.Delete, so the recursive delete below normally finds an
-                            // empty tree.
+                            // empty tree. A junction or link is not followed: Directory.Delete
+                            // removes the link and leaves what it points to.
+                            if ((File.GetAttributes(sFolder) & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
+                            {
+                                continue;
+                            }
                             RemoveFolder(sFolder, true, false);
                         }
 
@@ -876,6 +881,10 @@ namespace Velbevan.Utilities.ManualRemover
                     log("\t\tError stopping " + ServiceName + ": " + e.Message);
                 }
             }
+            finally
+            {
+                sc.Dispose();
+            }
         }
 
         public void KillProcess(string ProcessName)
@@ -932,7 +941,10 @@ namespace Velbevan.Utilities.ManualRemover
                             {
                                 UpdateStatus("Stopping: " + sCompare);
 
+                                // Kill only starts the termination, so wait until the file is
+                                // released.
                                 process.Kill();
+                                process.WaitForExit();
 
                                 if (_logLevel >= (Int32)LogLevels.Informational)
                                 {
@@ -952,6 +964,10 @@ namespace Velbevan.Utilities.ManualRemover
                 catch
                 {
                     // Ignore errors
+                }
+                finally
+                {
+                    process.Dispose();
                 }
             }
         }

@@ -1155,7 +1155,7 @@ namespace Velbevan.Utilities.ManualRemover
                             @"%homedrive%\9450",
                             @"%homedrive%\9650",
                             @"%homedrive%\9750",
-                            @"%alluserprofile%\application data\Velbevan",
+                            @"%allusersprofile%\application data\Velbevan",
                             @"%windir%\system32\stbxp200",
                             @"%windir%\twain_32\xp100"
                         }

@@ -542,7 +542,7 @@ namespace Velbevan.Utilities.ManualRemover
         private string[] GetSubKeys(RegistrySearchParamaters.RegistryKeyRoot HKEY, string Key)
         {
             // always try to use this method first as it is MUCH faster
-            if (Key.IndexOf(DELIM) > 0)
+            if (Key.IndexOf(DELIM) >= 0)
             {
                 return GetSubKeysEnum(HKEY, Key);
             }
@@ -640,6 +640,10 @@ namespace Velbevan.Utilities.ManualRemover
 
             // get all subkeys
             string[] Keys = GetSubKeys(HKEY, Key);
+            if (Keys == null)
+            {
+                return null;
+            }
 
             ArrayList KeysFound = new ArrayList();
 
@@ -1071,6 +1075,10 @@ namespace Velbevan.Utilities.ManualRemover
                             log("Error enumurating key " + TestKey + ": " + error.Message);
                         }
                     }
+                    finally
+                    {
+                        RegKey.Close();
+                    }
                 }
             }
 
@@ -1369,6 +1377,10 @@ namespace Velbevan.Utilities.ManualRemover
                         {
                             log("\t\tError deleting value " + Key + "\\" + Value.Value + ": " + error.Message);
                         }
+                    }
+                    finally
+                    {
+                        RegKey.Close();
                     }
                 }
 

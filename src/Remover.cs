@@ -174,6 +174,7 @@ namespace Velbevan.Utilities.ManualRemover
         public void RunRemovalAsync(RemovalSettings Settings)
         {
             _settings = Settings;
+            _cancel = false;
             _status = RemovalStatus.Running;
             progressThread = new Thread(RunRemoval);
             progressThread.Start();
@@ -186,6 +187,7 @@ namespace Velbevan.Utilities.ManualRemover
         public void RunRemoval(RemovalSettings Settings)
         {
             _settings = Settings;
+            _cancel = false;
             _status = RemovalStatus.Running;
             RunRemoval();
         }
@@ -320,6 +322,12 @@ namespace Velbevan.Utilities.ManualRemover
                 RaiseEventUpdateStatusText("Deleting folders");
 
                 DeleteFolders(_settings.Scanners);
+
+                if (_cancel)
+                {
+                    UpdateStats();
+                    return;
+                }
             }
 
             _status = RemovalStatus.Complete;
@@ -330,7 +338,7 @@ namespace Velbevan.Utilities.ManualRemover
         {
             RaiseEventUpdateStatusText("Updating statistics");
 
-            //A removal canceled before it started has nothing to report
+            //A removal canceled or failed before its tools were made has nothing to report
             if (_regSearch == null || _ffr == null)
             {
                 _regSearch = new RegistrySearch();

@@ -26,6 +26,8 @@ namespace Velbevan.Utilities.ManualRemover.Tests
             Scratch.File(@"%programfiles%\Velbevan\sub\a.txt");
             string Folder = Environment.ExpandEnvironmentVariables(@"%programfiles%\Velbevan");
             string Other = Scratch.File(@"%windir%\system32\OTHER.DLL");
+            string Linked = Scratch.File(@"%windir%\linked\b.txt");
+            Process.Start("ln", "-s " + Path.GetDirectoryName(Linked.Replace('\\', '/')) + " " + Folder.Replace('\\', '/') + "/link").WaitForExit();
 
             Remover Remover = Scratch.Run(new RemovalSettings());
 
@@ -45,6 +47,7 @@ namespace Velbevan.Utilities.ManualRemover.Tests
 
             Assert.True(Scratch.KeyExists(Machine, Uninstall + "{J1-OTHER}"));
             Assert.True(File.Exists(Other));
+            Assert.True(File.Exists(Linked));
         }
 
         [Fact]
@@ -137,6 +140,27 @@ namespace Velbevan.Utilities.ManualRemover.Tests
             Assert.Contains(Dll, Remover.ItemsRemoved);
             Assert.False(File.Exists(Dll));
             Assert.True(File.Exists(Other));
+        }
+
+        [Fact]
+        public void CancelDuringTheFolderStepEndsAsCanceled()
+        {
+            Scratch.NewFolder();
+            List<string> Messages = new List<string>();
+            Remover Remover = new Remover();
+            Remover.EventUpdateStatus += delegate (string Message)
+            {
+                Messages.Add(Message);
+                if (Message == "Deleting folders")
+                {
+                    Remover.CancelRemoval();
+                }
+            };
+
+            Remover.RunRemoval(new RemovalSettings());
+
+            Assert.Contains("Removal Canceled", Messages);
+            Assert.DoesNotContain("Removal Complete", Messages);
         }
 
         [Fact]

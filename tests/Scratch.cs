@@ -20,7 +20,7 @@ namespace Velbevan.Utilities.ManualRemover.Tests
         public static string NewFolder()
         {
             string Root = Path.Combine(Path.GetTempPath(), "manualremover-" + Guid.NewGuid().ToString("N"));
-            foreach (string Variable in new string[] { "windir", "programfiles", "programfiles(x86)", "homedrive", "alluserprofile" })
+            foreach (string Variable in new string[] { "windir", "programfiles", "programfiles(x86)", "homedrive", "allusersprofile" })
             {
                 Environment.SetEnvironmentVariable(Variable, Path.Combine(Root, Variable));
             }

@@ -84,6 +84,9 @@ namespace Velbevan.Utilities.ManualRemover.Tests
             Assert.Empty(Remover.ItemsFailed);
             Assert.False(Remover.IsRunning);
             Assert.True(File.Exists(Dll));
+
+            Remover.RunRemoval(new RemovalSettings());
+            Assert.False(File.Exists(Dll));
         }
     }
 }
