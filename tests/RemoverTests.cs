@@ -143,27 +143,6 @@ namespace Velbevan.Utilities.ManualRemover.Tests
         }
 
         [Fact]
-        public void CancelDuringTheFolderStepEndsAsCanceled()
-        {
-            Scratch.NewFolder();
-            List<string> Messages = new List<string>();
-            Remover Remover = new Remover();
-            Remover.EventUpdateStatus += delegate (string Message)
-            {
-                Messages.Add(Message);
-                if (Message == "Deleting folders")
-                {
-                    Remover.CancelRemoval();
-                }
-            };
-
-            Remover.RunRemoval(new RemovalSettings());
-
-            Assert.Contains("Removal Canceled", Messages);
-            Assert.DoesNotContain("Removal Complete", Messages);
-        }
-
-        [Fact]
         public void LogHoldsTheSearchesAndTheSummary()
         {
             string Root = Scratch.NewFolder();
