@@ -15,18 +15,18 @@ namespace Velbevan.Utilities.ManualRemover.Tests
             Assert.Contains(@"%programfiles%\Velbevan", Globals.Get_Folders());
             Assert.Equal(new string[] { "OneTouch 4.0 Monitor" }, Globals.Get_Services(new string[] { "OneTouch 4.0", "OneTouch 4.6" }));
 
-            Globals.AddProductCodes("J9 Scanner", new string[] { "J9-PC" });
-            Globals.AddInstallCodes("j9 scanner", new string[] { "J9IC" });
-            Globals.UpdateOrAddItem(new Globals.InstalledItem("J9 SCANNER", new string[] { "vid_j9" }, new string[] { "J9-PC" }, null, new string[] { "J9.DLL" }, new string[] { "J9 Folder" }));
-            Assert.Equal(new string[] { "J9-PC" }, Globals.Get_Product_Codes("J9 Scanner"));
-            Assert.Equal(new string[] { "J9IC" }, Globals.Get_Install_Codes("J9 Scanner"));
-            Assert.Equal(new string[] { "vid_j9" }, Globals.Get_VIDS("J9 Scanner"));
-            Assert.Equal(new string[] { "J9.DLL" }, Globals.Get_Files("J9 Scanner"));
-            Assert.Equal(new string[] { "J9 Folder" }, Globals.Get_Folders("J9 Scanner"));
+            Globals.AddProductCodes("Added Scanner", new string[] { "ADDED-PC" });
+            Globals.AddInstallCodes("added scanner", new string[] { "ADDEDIC" });
+            Globals.UpdateOrAddItem(new Globals.InstalledItem("ADDED SCANNER", new string[] { "vid_added" }, new string[] { "ADDED-PC" }, null, new string[] { "ADDED.DLL" }, new string[] { "Added Folder" }));
+            Assert.Equal(new string[] { "ADDED-PC" }, Globals.Get_Product_Codes("Added Scanner"));
+            Assert.Equal(new string[] { "ADDEDIC" }, Globals.Get_Install_Codes("Added Scanner"));
+            Assert.Equal(new string[] { "vid_added" }, Globals.Get_VIDS("Added Scanner"));
+            Assert.Equal(new string[] { "ADDED.DLL" }, Globals.Get_Files("Added Scanner"));
+            Assert.Equal(new string[] { "Added Folder" }, Globals.Get_Folders("Added Scanner"));
 
-            Globals.ReplaceOrAddItem(new Globals.InstalledItem("J9 Scanner", null, new string[] { "J9-NEW" }, null));
-            Assert.Equal(new string[] { "J9-NEW" }, Globals.Get_Product_Codes("J9 Scanner"));
-            Assert.Empty(Globals.Get_Files("J9 Scanner"));
+            Globals.ReplaceOrAddItem(new Globals.InstalledItem("Added Scanner", null, new string[] { "ADDED-NEW" }, null));
+            Assert.Equal(new string[] { "ADDED-NEW" }, Globals.Get_Product_Codes("Added Scanner"));
+            Assert.Empty(Globals.Get_Files("Added Scanner"));
         }
     }
 }

@@ -19,9 +19,9 @@ namespace Velbevan.Utilities.ManualRemover.Tests
         public void FullRemovalRemovesEveryCataloguedScannerAndKeepsTheRest()
         {
             Scratch.NewFolder();
-            Scratch.Key(Machine, Uninstall + "{J1-7300}", "DisplayName", "Velbevan Onetouch 7300");
-            Scratch.Key(Machine, Products + "J1C0DE7300", "ProductName", "Velbevan Onetouch 7300");
-            Scratch.Key(Machine, Uninstall + "{J1-OTHER}", "DisplayName", "Other Product");
+            Scratch.Key(Machine, Uninstall + "{FULL-7300}", "DisplayName", "Velbevan Onetouch 7300");
+            Scratch.Key(Machine, Products + "FULLC0DE7300", "ProductName", "Velbevan Onetouch 7300");
+            Scratch.Key(Machine, Uninstall + "{FULL-OTHER}", "DisplayName", "Other Product");
             string Dll = Scratch.File(@"%windir%\system32\VIZ7300.DLL");
             Scratch.File(@"%programfiles%\Velbevan\sub\a.txt");
             string Folder = Environment.ExpandEnvironmentVariables(@"%programfiles%\Velbevan");
@@ -31,12 +31,12 @@ namespace Velbevan.Utilities.ManualRemover.Tests
 
             Remover Remover = Scratch.Run(new RemovalSettings());
 
-            Assert.False(Scratch.KeyExists(Machine, Uninstall + "{J1-7300}"));
-            Assert.False(Scratch.KeyExists(Machine, Products + "J1C0DE7300"));
+            Assert.False(Scratch.KeyExists(Machine, Uninstall + "{FULL-7300}"));
+            Assert.False(Scratch.KeyExists(Machine, Products + "FULLC0DE7300"));
             Assert.False(File.Exists(Dll));
             Assert.False(Directory.Exists(Folder));
-            Assert.Contains(@"HKEY_LOCAL_MACHINE\" + Uninstall + @"{J1-7300}\", Remover.ItemsRemoved, StringComparer.OrdinalIgnoreCase);
-            Assert.Contains(@"HKEY_LOCAL_MACHINE\" + Products + @"J1C0DE7300\", Remover.ItemsRemoved, StringComparer.OrdinalIgnoreCase);
+            Assert.Contains(@"HKEY_LOCAL_MACHINE\" + Uninstall + @"{FULL-7300}\", Remover.ItemsRemoved, StringComparer.OrdinalIgnoreCase);
+            Assert.Contains(@"HKEY_LOCAL_MACHINE\" + Products + @"FULLC0DE7300\", Remover.ItemsRemoved, StringComparer.OrdinalIgnoreCase);
             Assert.Contains(Dll, Remover.ItemsRemoved);
             Assert.Contains(Path.Combine(Folder, "sub", "a.txt"), Remover.ItemsRemoved);
             Assert.Contains(Path.Combine(Folder, "sub"), Remover.ItemsRemoved);
@@ -45,7 +45,7 @@ namespace Velbevan.Utilities.ManualRemover.Tests
             Assert.Equal(0, Remover.ItemsFailedCount);
             Assert.True(Remover.ItemsScannedCount > Remover.ItemsRemovedCount);
 
-            Assert.True(Scratch.KeyExists(Machine, Uninstall + "{J1-OTHER}"));
+            Assert.True(Scratch.KeyExists(Machine, Uninstall + "{FULL-OTHER}"));
             Assert.True(File.Exists(Other));
             Assert.True(File.Exists(Linked));
         }
@@ -54,22 +54,22 @@ namespace Velbevan.Utilities.ManualRemover.Tests
         public void ChosenScannersAloneAreRemoved()
         {
             Scratch.NewFolder();
-            Scratch.Key(Machine, Uninstall + "{J2-6400}", "DisplayName", "Xerox 6400");
-            Scratch.Key(Machine, Usb + @"vid_04a7&pid_044a\J2", "DeviceDesc", "Xerox 6400");
-            Scratch.Key(Machine, Uninstall + "{J2-7300}", "DisplayName", "Velbevan Onetouch 7300");
-            Scratch.Key(Machine, Usb + @"vid_04a7&pid_0444\J2", "DeviceDesc", "Velbevan Onetouch 7300");
+            Scratch.Key(Machine, Uninstall + "{CHOSEN-6400}", "DisplayName", "Xerox 6400");
+            Scratch.Key(Machine, Usb + @"vid_04a7&pid_044a\CHOSEN", "DeviceDesc", "Xerox 6400");
+            Scratch.Key(Machine, Uninstall + "{CHOSEN-7300}", "DisplayName", "Velbevan Onetouch 7300");
+            Scratch.Key(Machine, Usb + @"vid_04a7&pid_0444\CHOSEN", "DeviceDesc", "Velbevan Onetouch 7300");
             string Dll = Scratch.File(@"%windir%\system32\6400D.DLL");
             string Other = Scratch.File(@"%windir%\system32\VIZ7300.DLL");
             string SharedFolder = Path.GetDirectoryName(Scratch.File(@"%programfiles%\Velbevan\a.txt").Replace('\\', '/'));
 
             Remover Remover = Scratch.Run(new RemovalSettings { Scanners = new string[] { "Xerox 6400" } });
 
-            Assert.False(Scratch.KeyExists(Machine, Uninstall + "{J2-6400}"));
+            Assert.False(Scratch.KeyExists(Machine, Uninstall + "{CHOSEN-6400}"));
             Assert.False(Scratch.KeyExists(Machine, Usb + "vid_04a7&pid_044a"));
             Assert.False(File.Exists(Dll));
             Assert.Contains(Dll, Remover.ItemsRemoved);
 
-            Assert.True(Scratch.KeyExists(Machine, Uninstall + "{J2-7300}"));
+            Assert.True(Scratch.KeyExists(Machine, Uninstall + "{CHOSEN-7300}"));
             Assert.True(Scratch.KeyExists(Machine, Usb + "vid_04a7&pid_0444"));
             Assert.True(File.Exists(Other));
             Assert.True(Directory.Exists(SharedFolder));
@@ -79,16 +79,16 @@ namespace Velbevan.Utilities.ManualRemover.Tests
         public void InstallOnlyRemovalLeavesDevicesAndFolders()
         {
             Scratch.NewFolder();
-            Scratch.Key(Machine, Uninstall + "{J3-7300}", "DisplayName", "Velbevan Onetouch 7300");
-            Scratch.Key(Machine, Usb + @"vid_04a7&pid_0444\J3", "DeviceDesc", "Velbevan Onetouch 7300");
+            Scratch.Key(Machine, Uninstall + "{INSTALLONLY-7300}", "DisplayName", "Velbevan Onetouch 7300");
+            Scratch.Key(Machine, Usb + @"vid_04a7&pid_0444\INSTALLONLY", "DeviceDesc", "Velbevan Onetouch 7300");
             string Dll = Scratch.File(@"%windir%\system32\VIZ7300.DLL");
             string Folder = Path.GetDirectoryName(Scratch.File(@"%programfiles%\Velbevan\a.txt").Replace('\\', '/'));
 
             Scratch.Run(new RemovalSettings { RemoveInstallOnly = true });
 
-            Assert.False(Scratch.KeyExists(Machine, Uninstall + "{J3-7300}"));
+            Assert.False(Scratch.KeyExists(Machine, Uninstall + "{INSTALLONLY-7300}"));
             Assert.False(File.Exists(Dll));
-            Assert.True(Scratch.KeyExists(Machine, Usb + @"vid_04a7&pid_0444\J3"));
+            Assert.True(Scratch.KeyExists(Machine, Usb + @"vid_04a7&pid_0444\INSTALLONLY"));
             Assert.True(Directory.Exists(Folder));
         }
 
@@ -97,23 +97,23 @@ namespace Velbevan.Utilities.ManualRemover.Tests
         {
             Scratch.NewFolder();
             string DriverStore = @"SOFTWARE\Microsoft\Windows\CurrentVersion\DIFx\DriverStore\vel_1";
-            Scratch.Key(Machine, Uninstall + "{J4-PUB}", "Publisher", "Velbevan, Inc.");
-            Scratch.Key(Machine, Products + "J4C0DE", "ProductName", "Velbevan PaperScan");
+            Scratch.Key(Machine, Uninstall + "{HEUR-PUB}", "Publisher", "Velbevan, Inc.");
+            Scratch.Key(Machine, Products + "HEURC0DE", "ProductName", "Velbevan PaperScan");
             Scratch.Key(Machine, DriverStore, "ManufacturerName", "Velbevan");
-            Scratch.Key(Machine, Uninstall + "{J4-OTHER}", "Publisher", "Other Corp");
+            Scratch.Key(Machine, Uninstall + "{HEUR-OTHER}", "Publisher", "Other Corp");
 
             Scratch.Run(new RemovalSettings());
 
-            Assert.True(Scratch.KeyExists(Machine, Uninstall + "{J4-PUB}"));
-            Assert.True(Scratch.KeyExists(Machine, Products + "J4C0DE"));
+            Assert.True(Scratch.KeyExists(Machine, Uninstall + "{HEUR-PUB}"));
+            Assert.True(Scratch.KeyExists(Machine, Products + "HEURC0DE"));
             Assert.True(Scratch.KeyExists(Machine, DriverStore));
 
             Scratch.Run(new RemovalSettings { UseHeruistics = true });
 
-            Assert.False(Scratch.KeyExists(Machine, Uninstall + "{J4-PUB}"));
-            Assert.False(Scratch.KeyExists(Machine, Products + "J4C0DE"));
+            Assert.False(Scratch.KeyExists(Machine, Uninstall + "{HEUR-PUB}"));
+            Assert.False(Scratch.KeyExists(Machine, Products + "HEURC0DE"));
             Assert.False(Scratch.KeyExists(Machine, DriverStore));
-            Assert.True(Scratch.KeyExists(Machine, Uninstall + "{J4-OTHER}"));
+            Assert.True(Scratch.KeyExists(Machine, Uninstall + "{HEUR-OTHER}"));
         }
 
         [Fact]
@@ -150,7 +150,7 @@ namespace Velbevan.Utilities.ManualRemover.Tests
             string Other = Scratch.File(@"%windir%\system32\OTHER.DLL");
             string LogFile = Path.Combine(Root, "removal.log");
 
-            Remover Remover = Scratch.Run(new RemovalSettings { Scanners = new string[] { "Velbevan Onetouch 7300" }, CreateLog = true, LogLevel = 3, LogFilePath = LogFile });
+            Remover Remover = Scratch.Run(new RemovalSettings { Scanners = new string[] { "Velbevan Onetouch 7300" }, CreateLog = true, LogLevel = (int)RegistrySearch.LogLevels.Verbose, LogFilePath = LogFile });
             Remover.Dispose();
 
             string Log = File.ReadAllText(LogFile);
@@ -169,17 +169,17 @@ namespace Velbevan.Utilities.ManualRemover.Tests
         public void RunningProgramIsStoppedBeforeItsFileIsDeleted()
         {
             string Root = Scratch.NewFolder();
-            string Program = Path.Combine(Root, "J10Monitor.exe");
+            string Program = Path.Combine(Root, "RunningMonitor.exe");
             string OtherProgram = Path.Combine(Root, "Other.exe");
             File.Copy("/bin/sleep", Program);
             File.Copy("/bin/sleep", OtherProgram);
             Process Running = Process.Start(Program, "60");
             Process Other = Process.Start(OtherProgram, "60");
-            Globals.UpdateOrAddItem(new Globals.InstalledItem("J10 Scanner", null, null, null, new string[] { Program }, null));
+            Globals.UpdateOrAddItem(new Globals.InstalledItem("Running Scanner", null, null, null, new string[] { Program }, null));
 
             try
             {
-                Remover Remover = Scratch.Run(new RemovalSettings { Scanners = new string[] { "J10 Scanner" } });
+                Remover Remover = Scratch.Run(new RemovalSettings { Scanners = new string[] { "Running Scanner" } });
 
                 Assert.True(Running.WaitForExit(10000));
                 Assert.False(File.Exists(Program));
