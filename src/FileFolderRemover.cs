@@ -275,12 +275,10 @@ namespace Velbevan.Utilities.ManualRemover
                     // A locked file can sometimes still be moved to the temp folder and deleted there
                     string FolderName = Path.GetTempPath();
                     // Path.GetTempPath already ends in a separator, so the name holds a doubled
-                    // backslash; Windows path handling tolerates this.
-                    string s = @"\";
-                    // The "N" format gives 32 hex digits with no hyphens, so each attempt gets its
-                    // own name and cannot collide with an earlier leftover.
-                    Guid g = Guid.NewGuid();
-                    string newTempFileName = FolderName + s + g.ToString("N") + ".tmp";
+                    // backslash; Windows path handling tolerates this. The "N" format gives 32 hex
+                    // digits with no hyphens, so each attempt gets its own name and cannot collide
+                    // with an earlier leftover.
+                    string newTempFileName = FolderName + @"\" + Guid.NewGuid().ToString("N") + ".tmp";
                     if (_logLevel >= (Int32)LogLevels.ErrorOnly)
                     {
                         log("\t\tAccess error deleting file " + FileName + ": " + e.Message);
