@@ -37,7 +37,7 @@ namespace Velbevan.Utilities.ManualRemover
         private RemovalStatus _status;
 
         //Removal thread
-        private Thread progressThread;
+        private Thread removalThread;
 
         #region MultiThreading Delegates/Events
 
@@ -81,10 +81,10 @@ namespace Velbevan.Utilities.ManualRemover
 
         ~Remover()
         {
-            //Kill the progressbar-thread on destruction.
-            if (progressThread != null && progressThread.ThreadState == ThreadState.Running)
+            //Kill the removal thread on destruction.
+            if (removalThread != null && removalThread.ThreadState == ThreadState.Running)
             {
-                try { progressThread.Abort(); }
+                try { removalThread.Abort(); }
                 catch { }
             }
         }
@@ -176,8 +176,8 @@ namespace Velbevan.Utilities.ManualRemover
             _settings = Settings;
             _cancel = false;
             _status = RemovalStatus.Running;
-            progressThread = new Thread(RunRemoval);
-            progressThread.Start();
+            removalThread = new Thread(RunRemoval);
+            removalThread.Start();
         }
 
         /// <summary>
@@ -396,9 +396,9 @@ namespace Velbevan.Utilities.ManualRemover
             {
                 _cancel = true;
                 _status = RemovalStatus.UserCanceled;
-                if (progressThread != null)
+                if (removalThread != null)
                 {
-                    progressThread.Abort();
+                    removalThread.Abort();
                 }
 
             }
