@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Security.Permissions;
-using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
 namespace Velbevan.Utilities.ManualRemover

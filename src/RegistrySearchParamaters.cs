@@ -1,8 +1,3 @@
-using System.Diagnostics.Eventing;
-using System.Diagnostics.Eventing.Reader;
-using Microsoft.Win32;
-using System.Windows.Forms;
-
 namespace Velbevan.Utilities.ManualRemover
 {
     public class RegistrySearchParamaters
